@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -18,8 +19,7 @@ namespace SydeLio
     public class frmImport : Form
     {
         /// <summary>
-        /// For source 2 this is the caller's own list object, extended in place. Source 1 replaces
-        /// it with a new list.
+        /// The caller's own list object, extended in place.
         /// </summary>
         public List<ContactItem> ci_list;
         private string fileNameCSV;
@@ -77,9 +77,9 @@ namespace SydeLio
                 int oneP = File.ReadLines(fileNameCSV).Count();
                 int lineno = 0;
                 int lineAdded = 0;
-                // The list starts empty, so duplicates are checked only among rows already taken
-                // from this file.
-                ci_list = new List<ContactItem>();
+                // Rows are added to the caller's list and numbered after its contacts, so
+                // duplicates are checked against those too.
+                int contactCount = ci_list.Count;
                 using (StreamReader reader = new StreamReader(fileNameCSV))
                 {
                     string memline;
@@ -99,14 +99,14 @@ namespace SydeLio
                                 if (!this.avoidDuplicates)
                                 {
                                     lineAdded++;
-                                    AddToList(memLine, lineAdded);
+                                    AddToList(memLine, contactCount + lineAdded);
                                 }
                                 else
                                 {
                                     if (!ContactExists(memLine[0]))
                                     {
                                         lineAdded++;
-                                        AddToList(memLine, lineAdded);
+                                        AddToList(memLine, contactCount + lineAdded);
                                     }
                                 }
                                 // Only added rows advance progress. A report is sent only when the
@@ -126,7 +126,7 @@ namespace SydeLio
             else if (sourceList == 2)
             {
                 bw.ReportProgress(0, "Retrieving data from web...");
-                string url = "https://www.radioid.net/api/dmr/user/?country=" + countryFilter.Trim();
+                string url = ConfigurationManager.AppSettings["WebApiUrl"] + countryFilter.Trim();
                 WebRequest req = WebRequest.Create(url);
                 req.Method = "GET";
                 HttpWebResponse resp = null;
