@@ -58,33 +58,42 @@ namespace SydeLio
                 Cursor.Current = Cursors.WaitCursor;
                 string fname = openFileDialog.FileName;
                 int lineno = 0;
-                ca_list = new List<ContactItem>();
-                using (StreamReader reader = new StreamReader(fname))
+                // The rows replace ca_list only once the whole file has been read.
+                List<ContactItem> fileList = new List<ContactItem>();
+                try
                 {
-                    string memline;
-                    while ((memline = reader.ReadLine()) != null)
+                    using (StreamReader reader = new StreamReader(fname))
                     {
-                        lineno++;
-                        // This is a plain comma split. A field holding a comma shifts the columns,
-                        // and a row with fewer than six fields throws.
-                        string[] memLine = memline.Split(',');
-                        if (lineno > 1)
+                        string memline;
+                        while ((memline = reader.ReadLine()) != null)
                         {
-                            ContactItem ci = new ContactItem();
-                            ci.Number = lineno - 1;
-                            ci.Call_Sign = memLine[1].ToString();
-                            // A non-numeric Call ID throws FormatException and ends the import.
-                            ci.Call_ID = Convert.ToInt32(memLine[5]);
-                            ci.City = memLine[2].ToString();
-                            ci.Country = memLine[4].ToString();
-                            ci.Province = memLine[3].ToString();
-                            ca_list.Add(ci);
+                            lineno++;
+                            // This is a plain comma split. A field holding a comma shifts the columns,
+                            // and a row with fewer than six fields throws.
+                            string[] memLine = memline.Split(',');
+                            if (lineno > 1)
+                            {
+                                ContactItem ci = new ContactItem();
+                                ci.Number = lineno - 1;
+                                ci.Call_Sign = memLine[1].ToString();
+                                // A non-numeric Call ID throws FormatException and ends the import.
+                                ci.Call_ID = Convert.ToInt32(memLine[5]);
+                                ci.City = memLine[2].ToString();
+                                ci.Country = memLine[4].ToString();
+                                ci.Province = memLine[3].ToString();
+                                fileList.Add(ci);
+                            }
                         }
+                        ca_list = fileList;
+                        olvContactList.SetObjects(ca_list);
+                        tbContactsCount.Text = ca_list.Count.ToString();
                     }
-                    olvContactList.SetObjects(ca_list);
-                    tbContactsCount.Text = ca_list.Count.ToString();
-                    Cursor.Current = Cursors.Default;
                 }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Line " + lineno + ": " + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                Cursor.Current = Cursors.Default;
             }
         }
 
@@ -106,10 +115,10 @@ namespace SydeLio
             openFileDialog.Filter = "CSV files| *.csv";
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                frmImport f = new frmImport(openFileDialog.FileName, tbCountryFilter.Text, ca_list, true, 1);
+                frmImport f = new frmImport(openFileDialog.FileName, tbCountryFilter.Text, new List<ContactItem>(ca_list), true, 1);
                 int count = ca_list.Count;
-                // The dialog returns OK once its worker finishes. Closing it earlier with Cancel
-                // gives the "Cancelled" branch.
+                // The dialog returns OK once its worker finishes without an error. Closing it
+                // earlier with Cancel, or an error, gives the "Cancelled" branch.
                 if (f.ShowDialog() == DialogResult.OK)
                 {
                     ca_list = f.ci_list;
@@ -195,7 +204,7 @@ namespace SydeLio
                 tbCountryFilter.Text = "%";
             // The file name is not read for source 2. That path always skips IDs already present
             // and appends to the list, so the count difference equals the rows added.
-            frmImport f = new frmImport("aa", tbCountryFilter.Text, ca_list, false, 2);
+            frmImport f = new frmImport("aa", tbCountryFilter.Text, new List<ContactItem>(ca_list), false, 2);
             int count = ca_list.Count;
             if (f.ShowDialog() == DialogResult.OK)
             {
@@ -213,13 +222,12 @@ namespace SydeLio
         /// </summary>
         private void btnImportRaw_Click(object sender, EventArgs e)
         {
-            ca_list = new List<ContactItem>();
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Title = "Open CSV file";
             openFileDialog.Filter = "CSV files| *.csv";
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                frmImport f = new frmImport(openFileDialog.FileName, tbCountryFilter.Text, ca_list, false, 1);
+                frmImport f = new frmImport(openFileDialog.FileName, tbCountryFilter.Text, new List<ContactItem>(), false, 1);
                 if (f.ShowDialog() == DialogResult.OK)
                 {
                     ca_list = f.ci_list;

@@ -7,6 +7,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace SydeLio
@@ -46,6 +47,7 @@ namespace SydeLio
             // This must be true before ReportProgress is called, or BackgroundWorker throws
             // InvalidOperationException.
             bw.WorkerReportsProgress = true;
+            bw.WorkerSupportsCancellation = true;
             lbPercentage.Text = "0";
         }
 
@@ -60,11 +62,15 @@ namespace SydeLio
         }
 
         /// <summary>
-        /// Sets OK whenever the worker ends, even when no rows were added.
+        /// Sets OK when the worker ends without an error, even when no rows were added. An error
+        /// is shown and the dialog closes with Cancel.
         /// </summary>
         private void Bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            DialogResult = DialogResult.OK;
+            if (e.Error != null)
+                MessageBox.Show(e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            else
+                DialogResult = DialogResult.OK;
             this.Close();
         }
 
@@ -84,11 +90,12 @@ namespace SydeLio
                 {
                     string memline;
                     int percentComp = 0;
-                    while ((memline = reader.ReadLine()) != null)
+                    while ((memline = reader.ReadLine()) != null && !bw.CancellationPending)
                     {
                         lineno++;
-                        // Raw layout: 0 ID, 1 call sign, 2 name, 3 city, 4 state, 5 country.
-                        string[] memLine = memline.Split(',');
+                        // Raw layout: 0 ID, 1 call sign, 2 name, 3 city, 4 state, 5 country. Only
+                        // commas outside double quotes split fields; the quotes stay in the fields.
+                        string[] memLine = Regex.Split(memline, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                         if (lineno > 1)
                         {
                             // Case-sensitive substring match on the country column: "United" keeps
@@ -150,6 +157,8 @@ namespace SydeLio
                     int addedCont = 0;
                     foreach (WebApiDMR item in wApiRes.results)
                     {
+                        if (bw.CancellationPending)
+                            break;
                         addedCont++;
                         // Duplicates are skipped here whatever avoidDuplicates says.
                         if (!ContactExists(item.ID.ToString()))
@@ -220,10 +229,11 @@ namespace SydeLio
         }
 
         /// <summary>
-        /// Closing a modal dialog this way returns Cancel to the caller.
+        /// Closing a modal dialog this way returns Cancel to the caller, and the worker stops.
         /// </summary>
         private void btnCancel_Click(object sender, EventArgs e)
         {
+            bw.CancelAsync();
             this.Close();
         }
 

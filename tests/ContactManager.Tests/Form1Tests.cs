@@ -38,6 +38,24 @@ namespace ContactManager.Tests
         }
 
         [Fact]
+        public void WebImportAfterACancelledRawImportAddsToTheContactsShown()
+        {
+            File.WriteAllLines("HD1_CL.dat", new[] { Header, "Private Call,PA0AAA Jan,Utrecht,Utrecht,Netherlands,2040001" });
+            frmImportTests.StartUserApi();
+            Form1 form = new Form1();
+            form.Show();
+            Application.Idle += frmImportTests.CloseDialogs;
+            ((Button)form.Controls["btnImportRaw"]).PerformClick();
+            form.Controls["tbCountryFilter"].Text = "Germany";
+            ((Button)form.Controls["btTestApi"]).PerformClick();
+            Application.Idle -= frmImportTests.CloseDialogs;
+
+            Assert.Equal(new[] { 2040001, 2620001, 2620002, 2620003 }, ((FastObjectListView)form.Controls["olvContactList"]).Objects.Cast<ContactItem>().Select(c => c.Call_ID));
+            Assert.Equal("4", form.Controls["tbContactsCount"].Text);
+            form.Dispose();
+        }
+
+        [Fact]
         public void StartsEmptyWithoutAContactFile()
         {
             Form1 form = new Form1();

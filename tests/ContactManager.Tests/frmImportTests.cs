@@ -21,8 +21,30 @@ namespace ContactManager.Tests
                 "RADIO_ID,CALLSIGN,FIRST_NAME,CITY,STATE,COUNTRY",
                 "5001,DA1AA,\"Anna Schmidt\",\"Koeln\",\"NRW\",\"Germany\"",
                 "5002,PA2BB,\"Piet Jansen\",\"Delft\",\"Zuid-Holland\",\"Netherlands\"",
-                "5003,DB3CC,\"Karl Otto\",\"Bonn\",\"NRW\",\"Germany\""
+                "5003,DB3CC,\"Karl Otto\",\"Bonn, Beuel\",\"NRW\",\"Germany\""
             });
+        }
+
+        private static bool userApiStarted;
+
+        /// <summary>
+        /// Starts the user API stand-in on the test setting's port, once for all the tests.
+        /// </summary>
+        internal static void StartUserApi()
+        {
+            if (!userApiStarted)
+                UserApi.Program.Start(new System.Uri(ConfigurationManager.AppSettings["WebApiUrl"]).Port, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "users.csv"));
+            userApiStarted = true;
+        }
+
+        /// <summary>
+        /// Added to Application.Idle: closes each modal window but the import dialog, as a user who
+        /// cancels a file dialog or closes a message.
+        /// </summary>
+        internal static void CloseDialogs(object sender, System.EventArgs e)
+        {
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(form => form.Modal && !(form is frmImport)).ToList())
+                dialog.Close();
         }
 
         private static ContactItem Contact(int number, int id)
@@ -41,6 +63,19 @@ namespace ContactManager.Tests
             Assert.Equal(ids, f.ci_list.Select(c => c.Call_ID));
             ContactItem first = f.ci_list[0];
             Assert.Equal(new object[] { 1, "DA1AA Anna", "Koeln", "NRW", "Germany" }, new object[] { first.Number, first.Call_Sign, first.City, first.Province, first.Country });
+            Assert.Equal("Bonn, Beuel", f.ci_list.Last().City);
+        }
+
+        [Fact]
+        public void ImportThatFailsIsNotTakenAsDone()
+        {
+            File.AppendAllLines(rawFile, new[] { "DL9ZZ,5004,\"Eva Braun\",\"Jena\",\"Thuringia\",\"Germany\"" });
+            frmImport f = new frmImport(rawFile, "%", new List<ContactItem>(), false, 1);
+            Application.Idle += CloseDialogs;
+            DialogResult result = f.ShowDialog();
+            Application.Idle -= CloseDialogs;
+
+            Assert.NotEqual(DialogResult.OK, result);
         }
 
         [Fact]
@@ -58,7 +93,7 @@ namespace ContactManager.Tests
         [Fact]
         public void WebImportAddsTheServersUsersThatTheListLacks()
         {
-            UserApi.Program.Start(new System.Uri(ConfigurationManager.AppSettings["WebApiUrl"]).Port, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "users.csv"));
+            StartUserApi();
             List<ContactItem> contacts = new List<ContactItem> { Contact(1, 2620002), Contact(2, 7001) };
             frmImport f = new frmImport("aa", "Germany", contacts, false, 2);
 
