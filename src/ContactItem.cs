@@ -23,7 +23,7 @@ namespace SydeLio
             string fn = "HD1_CL.dat";
             int count = 0;
             // A missing file gives an empty list, not an error.
-            if (File.Exists(fn) == true)
+            if (File.Exists(fn))
             {
                 using (StreamReader sr = new StreamReader(fn))
                 {
@@ -39,13 +39,13 @@ namespace SydeLio
                         {
                             ContactItem item = new ContactItem();
                             item.Number = count - 1;
-                            item.Call_Sign = parts[1].ToString();
+                            item.Call_Sign = parts[1];
                             // Field 5 must parse as an int; a blank or non-numeric ID throws and
                             // stops the whole load, as does a line with fewer than six fields.
                             item.Call_ID = Convert.ToInt32(parts[5]);
-                            item.City = parts[2].ToString();
-                            item.Country = parts[4].ToString();
-                            item.Province = parts[3].ToString();
+                            item.City = parts[2];
+                            item.Country = parts[4];
+                            item.Province = parts[3];
                             result.Add(item);
                         }
                     }
@@ -56,11 +56,9 @@ namespace SydeLio
 
         internal string CreateRow()
         {
-            string result = "";
             // Commas are replaced so each row keeps exactly six fields, matching the column order
             // GetData reads back.
-            result = "Private Call," + Call_Sign.Replace("," , " ") + "," + City.Replace(",", " ") + "," + Province.Replace(",", " ") + "," + Country.Replace(",", " ") + "," + Call_ID.ToString();
-            return result;
+            return "Private Call," + Call_Sign.Replace("," , " ") + "," + City.Replace(",", " ") + "," + Province.Replace(",", " ") + "," + Country.Replace(",", " ") + "," + Call_ID.ToString();
         }
     }
 }

@@ -75,12 +75,12 @@ namespace SydeLio
                             {
                                 ContactItem ci = new ContactItem();
                                 ci.Number = lineno - 1;
-                                ci.Call_Sign = memLine[1].ToString();
+                                ci.Call_Sign = memLine[1];
                                 // A non-numeric Call ID throws FormatException and ends the import.
                                 ci.Call_ID = Convert.ToInt32(memLine[5]);
-                                ci.City = memLine[2].ToString();
-                                ci.Country = memLine[4].ToString();
-                                ci.Province = memLine[3].ToString();
+                                ci.City = memLine[2];
+                                ci.Country = memLine[4];
+                                ci.Province = memLine[3];
                                 fileList.Add(ci);
                             }
                         }

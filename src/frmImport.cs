@@ -101,7 +101,7 @@ namespace SydeLio
                             // Case-sensitive substring match on the country column: "United" keeps
                             // both "United States" and "United Kingdom". An empty filter or "%"
                             // keeps every row.
-                            if (memLine[5].ToString().Contains(countryFilter.Trim()) || countryFilter.Trim().Length == 0 || countryFilter == "%")
+                            if (memLine[5].Contains(countryFilter.Trim()) || countryFilter.Trim().Length == 0 || countryFilter == "%")
                             {
                                 if (!this.avoidDuplicates)
                                 {
@@ -136,8 +136,7 @@ namespace SydeLio
                 string url = ConfigurationManager.AppSettings["WebApiUrl"] + countryFilter.Trim();
                 WebRequest req = WebRequest.Create(url);
                 req.Method = "GET";
-                HttpWebResponse resp = null;
-                resp = (HttpWebResponse)req.GetResponse();
+                WebResponse resp = req.GetResponse();
                 string resString;
                 using (Stream stream = resp.GetResponseStream())
                 {
@@ -148,10 +147,9 @@ namespace SydeLio
                 WebApiResult wApiRes = JsonConvert.DeserializeObject<WebApiResult>(resString);
                 if (wApiRes.count > 0)
                 {
-                    int lineAdded = 0;
                     // New contacts are numbered after the existing ones: with 50 in the list, the
                     // first added gets 51.
-                    int contactCount = ci_list.Count();
+                    int contactCount = ci_list.Count;
                     int totalAdd = wApiRes.count;
                     int percentComp2 = 0;
                     int addedCont = 0;
@@ -164,14 +162,13 @@ namespace SydeLio
                         if (!ContactExists(item.ID.ToString()))
                         {
                             contactCount++;
-                            lineAdded++;                            
                             ContactItem ci = new ContactItem();
                             ci.Number = contactCount;
                             // Double quotes become spaces and Trim drops them at the ends, so
                             // "\"Berlin\"" gives "Berlin". A null Fname leaves a trailing space.
                             // City, Country and State must be non-null.
                             ci.Call_Sign = item.CallSign.Replace('"', ' ').Trim() + " " + (item.Fname != null ? item.Fname.Replace('"', ' ').Trim() : "");
-                            ci.Call_ID = Convert.ToInt32(item.ID);
+                            ci.Call_ID = item.ID;
                             ci.City = item.City.Replace('"', ' ').Trim();
                             ci.Country = item.Country.Replace('"', ' ').Trim();
                             ci.Province = item.State.Replace('"', ' ').Trim();
@@ -200,15 +197,15 @@ namespace SydeLio
         /// </summary>
         private void AddToList(string[] memLine, int lineAdded)
         {
-            string name2 = memLine[2].ToString().Replace('"', ' ').Trim();
+            string name2 = memLine[2].Replace('"', ' ').Trim();
             string[] name = name2.Split(' ');
             ContactItem ci = new ContactItem();
             ci.Number = lineAdded;
-            ci.Call_Sign = memLine[1].ToString() + " " + name[0];
+            ci.Call_Sign = memLine[1] + " " + name[0];
             ci.Call_ID = Convert.ToInt32(memLine[0]);
-            ci.City = memLine[3].ToString().Replace('"', ' ').Trim();
-            ci.Country = memLine[5].ToString().Replace('"', ' ').Trim();
-            ci.Province = memLine[4].ToString().Replace('"', ' ').Trim();
+            ci.City = memLine[3].Replace('"', ' ').Trim();
+            ci.Country = memLine[5].Replace('"', ' ').Trim();
+            ci.Province = memLine[4].Replace('"', ' ').Trim();
             ci_list.Add(ci);
         }
 
