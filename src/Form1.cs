@@ -70,17 +70,17 @@ namespace SydeLio
                             lineno++;
                             // This is a plain comma split. A field holding a comma shifts the columns,
                             // and a row with fewer than six fields throws.
-                            string[] memLine = memline.Split(',');
+                            string[] fields = memline.Split(',');
                             if (lineno > 1)
                             {
                                 ContactItem ci = new ContactItem();
                                 ci.Number = lineno - 1;
-                                ci.Call_Sign = memLine[1];
+                                ci.Call_Sign = fields[1];
                                 // A non-numeric Call ID throws FormatException and ends the import.
-                                ci.Call_ID = Convert.ToInt32(memLine[5]);
-                                ci.City = memLine[2];
-                                ci.Country = memLine[4];
-                                ci.Province = memLine[3];
+                                ci.Call_ID = Convert.ToInt32(fields[5]);
+                                ci.City = fields[2];
+                                ci.Country = fields[4];
+                                ci.Province = fields[3];
                                 fileList.Add(ci);
                             }
                         }
@@ -173,7 +173,7 @@ namespace SydeLio
         /// <summary>
         /// Searches ca_list, not the table. A non-numeric ID throws FormatException.
         /// </summary>
-        private bool GetcontactByID(string ContID)
+        private bool ContactExists(string ContID)
         {
             int ID_Contact = Convert.ToInt32(ContID);
             return ca_list.Any(x => x.Call_ID == ID_Contact);

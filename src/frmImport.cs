@@ -80,7 +80,7 @@ namespace SydeLio
             {
                 // Counts all lines including the header, so progress stays below 100%. For
                 // example, 201 lines with 100 rows added gives 49%.
-                int oneP = File.ReadLines(fileNameCSV).Count();
+                int lineCount = File.ReadLines(fileNameCSV).Count();
                 int lineno = 0;
                 int lineAdded = 0;
                 // Rows are added to the caller's list and numbered after its contacts, so
@@ -95,31 +95,31 @@ namespace SydeLio
                         lineno++;
                         // Raw layout: 0 ID, 1 call sign, 2 name, 3 city, 4 state, 5 country. Only
                         // commas outside double quotes split fields; the quotes stay in the fields.
-                        string[] memLine = Regex.Split(memline, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
+                        string[] fields = Regex.Split(memline, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                         if (lineno > 1)
                         {
                             // Case-sensitive substring match on the country column: "United" keeps
                             // both "United States" and "United Kingdom". An empty filter or "%"
                             // keeps every row.
-                            if (memLine[5].Contains(countryFilter.Trim()) || countryFilter.Trim().Length == 0 || countryFilter == "%")
+                            if (fields[5].Contains(countryFilter.Trim()) || countryFilter.Trim().Length == 0 || countryFilter == "%")
                             {
                                 if (!this.avoidDuplicates)
                                 {
                                     lineAdded++;
-                                    AddToList(memLine, contactCount + lineAdded);
+                                    AddToList(fields, contactCount + lineAdded);
                                 }
                                 else
                                 {
-                                    if (!ContactExists(memLine[0]))
+                                    if (!ContactExists(fields[0]))
                                     {
                                         lineAdded++;
-                                        AddToList(memLine, contactCount + lineAdded);
+                                        AddToList(fields, contactCount + lineAdded);
                                     }
                                 }
                                 // Only added rows advance progress. A report is sent only when the
                                 // whole percentage changes, giving at most about a hundred
                                 // reports.
-                                int percentProgress = (int)((lineAdded / (double)oneP) * 100);
+                                int percentProgress = (int)((lineAdded / (double)lineCount) * 100);
                                 if (percentComp != percentProgress)
                                 {
                                     percentComp = percentProgress;
@@ -151,13 +151,13 @@ namespace SydeLio
                     // first added gets 51.
                     int contactCount = ci_list.Count;
                     int totalAdd = wApiRes.count;
-                    int percentComp2 = 0;
-                    int addedCont = 0;
+                    int percentComp = 0;
+                    int processed = 0;
                     foreach (WebApiDMR item in wApiRes.results)
                     {
                         if (bw.CancellationPending)
                             break;
-                        addedCont++;
+                        processed++;
                         // Duplicates are skipped here whatever avoidDuplicates says.
                         if (!ContactExists(item.ID.ToString()))
                         {
@@ -174,10 +174,10 @@ namespace SydeLio
                             ci.Province = item.State.Replace('"', ' ').Trim();
                             ci_list.Add(ci);
                         }
-                        int percentProgress = (int)((addedCont / (double)totalAdd) * 100);
-                        if (percentComp2 != percentProgress)
+                        int percentProgress = (int)((processed / (double)totalAdd) * 100);
+                        if (percentComp != percentProgress)
                         {
-                            percentComp2 = percentProgress;
+                            percentComp = percentProgress;
                             bw.ReportProgress(percentProgress, percentProgress.ToString() + "% import done...");
                         }
                     }
@@ -195,17 +195,17 @@ namespace SydeLio
         /// Call_Sign is the raw call sign plus the first word of the name column: "\"First Last\""
         /// gives "First". The call sign column keeps any quotes.
         /// </summary>
-        private void AddToList(string[] memLine, int lineAdded)
+        private void AddToList(string[] fields, int number)
         {
-            string name2 = memLine[2].Replace('"', ' ').Trim();
-            string[] name = name2.Split(' ');
+            string fullName = fields[2].Replace('"', ' ').Trim();
+            string[] name = fullName.Split(' ');
             ContactItem ci = new ContactItem();
-            ci.Number = lineAdded;
-            ci.Call_Sign = memLine[1] + " " + name[0];
-            ci.Call_ID = Convert.ToInt32(memLine[0]);
-            ci.City = memLine[3].Replace('"', ' ').Trim();
-            ci.Country = memLine[5].Replace('"', ' ').Trim();
-            ci.Province = memLine[4].Replace('"', ' ').Trim();
+            ci.Number = number;
+            ci.Call_Sign = fields[1] + " " + name[0];
+            ci.Call_ID = Convert.ToInt32(fields[0]);
+            ci.City = fields[3].Replace('"', ' ').Trim();
+            ci.Country = fields[5].Replace('"', ' ').Trim();
+            ci.Province = fields[4].Replace('"', ' ').Trim();
             ci_list.Add(ci);
         }
 
