@@ -19,7 +19,7 @@ namespace SydeLio
         private Button btnExportHD1;
         private Button btnImportRaw;
         private Button btnImportNew;
-        private Button btTestApi;
+        private Button btnImportWebApi;
         private TextBox tbCountryFilter;
         private Label label2;
         private Label label3;
@@ -196,7 +196,7 @@ namespace SydeLio
             File.WriteAllText(fileName, sb.ToString());
         }
 
-        private void btTestApi_Click(object sender, EventArgs e)
+        private void btnImportWebApi_Click(object sender, EventArgs e)
         {
             // An empty filter becomes "%". The worker sends it as the registry country, and it
             // stays visible in the box afterwards.
@@ -256,7 +256,7 @@ namespace SydeLio
             this.btnExportHD1 = new Button();
             this.btnImportRaw = new Button();
             this.btnImportNew = new Button();
-            this.btTestApi = new Button();
+            this.btnImportWebApi = new Button();
             this.tbCountryFilter = new TextBox();
             this.label2 = new Label();
             this.label3 = new Label();
@@ -305,13 +305,13 @@ namespace SydeLio
             this.btnImportNew.UseVisualStyleBackColor = true;
             this.btnImportNew.Click += new EventHandler(this.btnImportNew_Click);
 
-            this.btTestApi.Location = new Point(1189, 395);
-            this.btTestApi.Name = "btTestApi";
-            this.btTestApi.Size = new Size(99, 49);
-            this.btTestApi.TabIndex = 5;
-            this.btTestApi.Text = "Import from WebAPI";
-            this.btTestApi.UseVisualStyleBackColor = true;
-            this.btTestApi.Click += new EventHandler(this.btTestApi_Click);
+            this.btnImportWebApi.Location = new Point(1189, 395);
+            this.btnImportWebApi.Name = "btnImportWebApi";
+            this.btnImportWebApi.Size = new Size(99, 49);
+            this.btnImportWebApi.TabIndex = 5;
+            this.btnImportWebApi.Text = "Import from WebAPI";
+            this.btnImportWebApi.UseVisualStyleBackColor = true;
+            this.btnImportWebApi.Click += new EventHandler(this.btnImportWebApi_Click);
 
             this.tbCountryFilter.Location = new Point(1189, 369);
             this.tbCountryFilter.Name = "tbCountryFilter";
@@ -433,7 +433,7 @@ namespace SydeLio
             this.Controls.Add(this.label3);
             this.Controls.Add(this.label2);
             this.Controls.Add(this.tbCountryFilter);
-            this.Controls.Add(this.btTestApi);
+            this.Controls.Add(this.btnImportWebApi);
             this.Controls.Add(this.btnImportNew);
             this.Controls.Add(this.btnImportRaw);
             this.Controls.Add(this.btnExportHD1);

@@ -47,7 +47,7 @@ namespace ContactManager.Tests
             Application.Idle += frmImportTests.CloseDialogs;
             ((Button)form.Controls["btnImportRaw"]).PerformClick();
             form.Controls["tbCountryFilter"].Text = "Germany";
-            ((Button)form.Controls["btTestApi"]).PerformClick();
+            ((Button)form.Controls["btnImportWebApi"]).PerformClick();
             Application.Idle -= frmImportTests.CloseDialogs;
 
             Assert.Equal(new[] { 2040001, 2620001, 2620002, 2620003 }, ((FastObjectListView)form.Controls["olvContactList"]).Objects.Cast<ContactItem>().Select(c => c.Call_ID));
